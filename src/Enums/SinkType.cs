@@ -1,0 +1,11 @@
+namespace Component.Benchmark.Enums
+{
+    public enum SinkType
+    {
+        /// <summary>
+        /// Names match the sink classes the factory picks.
+        /// </summary>
+        CustomDimensionLoggerSink,
+        StaticLoggerSink
+    }
+}
