@@ -22,10 +22,9 @@ namespace Component.Benchmark
         private readonly IMeasurementStrategy _measurementStrategy;
 
         /// <summary>
-        /// One source for the object's whole life; once cancelled it stays cancelled, so the
-        /// interval timer only works on the first start.
+        /// A new source for each start, so a stop ends only that start's interval timer.
         /// </summary>
-        private readonly CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
+        private CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
 
         private readonly object _lockSnapshotList = new object();
 
@@ -59,6 +58,7 @@ namespace Component.Benchmark
             }
 
             _loggingContext = loggingContext;
+            _cancellationTokenSource = new CancellationTokenSource();
 
             var startSnapshot = await _measurementStrategy.Start(snapShotName);
             Snapshots.Add(startSnapshot);

@@ -86,6 +86,28 @@ namespace Component.Benchmark.Tests
         }
 
         [Fact]
+        public async Task Interval_WorksOnEveryStartOfALogger()
+        {
+            using (var provider = TestApplication.BuildProvider())
+            {
+                var logger = CreateLogger(provider, MeasurementType.Count);
+
+                for (var run = 0; run < 2; run++)
+                {
+                    await logger.StartMeasurement("polling", 20);
+                    await TestApplication.WaitUntil(() => logger.Snapshots.Count >= 2);
+                    await logger.StopMeasurement();
+                    var count = logger.Snapshots.Count;
+                    await Task.Delay(100);
+
+                    Assert.Equal(count, logger.Snapshots.Count);
+                    Assert.Equal("Automatic_0", logger.Snapshots[1].SnapshotName);
+                    Assert.Equal("Stop", logger.Snapshots.Last().SnapshotName);
+                }
+            }
+        }
+
+        [Fact]
         public void StartupTime_MeasuresFromEachStart()
         {
             StartupTime.StopMeasurement();
