@@ -8,8 +8,8 @@ using Component.Benchmark.Interfaces;
 namespace Component.Benchmark.Strategies
 {
     /// <summary>
-    /// Values are milliseconds since start. The stopwatch is never reset, so a restart continues
-    /// from the previous total.
+    /// Values are milliseconds since start. The stopwatch is restarted at each start, so a restart
+    /// counts from zero again.
     /// </summary>
     public class TimelineMeasurementStrategy : IMeasurementStrategy
     {
@@ -29,7 +29,7 @@ namespace Component.Benchmark.Strategies
 
             _isStarted = true;
             // Start reports 0 without reading the stopwatch.
-            _stopwatch.Start();
+            _stopwatch.Restart();
 
             return Task.FromResult(new Snapshot
             {

@@ -41,6 +41,25 @@ namespace Component.Benchmark.Tests
         }
 
         [Fact]
+        public async Task Time_CountsFromZeroOnEveryStart()
+        {
+            using (var provider = TestApplication.BuildProvider())
+            {
+                var logger = CreateLogger(provider, MeasurementType.Time);
+
+                await logger.StartMeasurement("first run");
+                await Task.Delay(60);
+                await logger.StopMeasurement();
+                var firstTotal = logger.Snapshots.Last().MeasuredValue;
+
+                await logger.StartMeasurement("second run");
+                await logger.CreateSnapshot("db-query");
+
+                Assert.True(logger.Snapshots.Last().MeasuredValue < firstTotal);
+            }
+        }
+
+        [Fact]
         public async Task Count_StartsAtOneAndStopRepeatsLastCount()
         {
             using (var provider = TestApplication.BuildProvider())
