@@ -10,9 +10,7 @@ namespace Component.Benchmark.Sinks
         {
             snapshots.ForEach(x =>
             {
-                // Snapshot does not override ToString, so this prints the type name, not its
-                // values.
-                Console.WriteLine($"[Snapshot] {x} PerformanceLoggerName :: {performanceLoggerName}");
+                Console.WriteLine($"[Snapshot] {string.Join(", ", x.ToDictionary())} PerformanceLoggerName :: {performanceLoggerName}");
             });
         }
     }

@@ -48,6 +48,33 @@ namespace Component.Benchmark.Tests
         }
 
         [Fact]
+        public async Task ConsoleSink_PrintsOneLinePerSnapshotWithItsValues()
+        {
+            using (var provider = TestApplication.BuildProvider())
+            {
+                var logger = provider.GetRequiredService<IPerformanceLoggerFactory>().CreatePerformanceLogger(MeasurementType.Time, SinkType.StaticLoggerSink);
+
+                var output = await TestApplication.CaptureConsole(async console =>
+                {
+                    await logger.StartMeasurement("checkout page");
+                    await logger.CreateSnapshot("db-query");
+                    await logger.CreateSnapshot("render");
+                    Assert.Equal(string.Empty, console.ToString());
+                    await logger.StopMeasurement();
+                });
+
+                var lines = output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(4, lines.Length);
+                for (var i = 0; i < lines.Length; i++)
+                {
+                    Assert.StartsWith("[Snapshot] ", lines[i]);
+                    Assert.EndsWith(" PerformanceLoggerName :: [PERFORMANCE] checkout page", lines[i]);
+                    Assert.All(logger.Snapshots[i].ToDictionary().Values, value => Assert.Contains(value, lines[i]));
+                }
+            }
+        }
+
+        [Fact]
         public async Task CustomDimensionSink_LogsOneEntryPerSnapshotUnderFactoryCategory()
         {
             using (var provider = TestApplication.BuildProvider())
