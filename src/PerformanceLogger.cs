@@ -71,7 +71,8 @@ namespace Component.Benchmark
         }
 
         /// <summary>
-        /// Ignored when inactive, which also drops timer ticks that land after stop.
+        /// Ignored when inactive, which also drops timer ticks that land after stop; the check is
+        /// repeated under the lock for a tick that was already past it when stop ran.
         /// </summary>
         public async Task CreateSnapshot(string snapshotName)
         {
@@ -84,7 +85,10 @@ namespace Component.Benchmark
             var snapshot = await _measurementStrategy.CreateSnapshot(snapshotName);
             lock (_lockSnapshotList)
             {
-                Snapshots.Add(snapshot);
+                if (IsActive)
+                {
+                    Snapshots.Add(snapshot);
+                }
             }
         }
 
@@ -101,13 +105,15 @@ namespace Component.Benchmark
             _cancellationTokenSource.Cancel();
 
             var endSnapshot = await _measurementStrategy.Stop(snapShotName);
-            Snapshots.Add(endSnapshot);
 
-            // Snapshots are written once, at stop; the list is kept until the next start clears
-            // it.
-            WriteSnapshots(_loggingContext, Snapshots);
-
-            IsActive = false;
+            // Snapshots are written once, at stop, under the lock that a timer tick appends under;
+            // the list is kept until the next start clears it.
+            lock (_lockSnapshotList)
+            {
+                Snapshots.Add(endSnapshot);
+                WriteSnapshots(_loggingContext, Snapshots);
+                IsActive = false;
+            }
         }
 
         private void StartTimer(int interval, CancellationToken cancellationToken)
