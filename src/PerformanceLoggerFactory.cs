@@ -50,9 +50,9 @@ namespace Component.Benchmark
             // Unknown enum values throw NotImplementedException here, before any object is
             // created.
             var measurementStrategyImplementationType = SelectStrategyImplementation(measurementType);
-            var sinkLoggerTestImplementation = SelectLogSinkImplementation(sinkType);
+            var sinkImplementationType = SelectLogSinkImplementation(sinkType);
 
-            return CreatePerformanceLogger(measurementStrategyImplementationType, sinkLoggerTestImplementation, name);
+            return CreatePerformanceLogger(measurementStrategyImplementationType, sinkImplementationType, name);
         }
 
         private IPerformanceLogger CreatePerformanceLogger(Type measurementType, Type sinkType, string name)

@@ -60,9 +60,9 @@ namespace Component.Benchmark
             }
         }
 
-        public IPerformanceLogger CreateTypedPerformanceLogger(IMeasurementStrategy measurementType, IPerformanceLoggerSink sinkType, string name = "")
+        public IPerformanceLogger CreateTypedPerformanceLogger(IMeasurementStrategy measurementStrategy, IPerformanceLoggerSink performanceLoggerSink, string name = "")
         {
-            return CreatePerformanceLoggerPrivate(measurementType, sinkType, name);
+            return CreatePerformanceLoggerPrivate(measurementStrategy, performanceLoggerSink, name);
         }
     }
 }

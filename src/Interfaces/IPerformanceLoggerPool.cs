@@ -6,7 +6,7 @@ namespace Component.Benchmark.Interfaces
         /// Any non-empty name stores the logger and replaces an earlier one under that name.
         /// </summary>
         IPerformanceLogger CreatePerformanceLogger(IMeasurementStrategy measurementStrategy, IPerformanceLoggerSink performanceLoggerSink, string loggerName = "");
-        IPerformanceLogger CreateTypedPerformanceLogger(IMeasurementStrategy measurementType, IPerformanceLoggerSink sinkType, string name = "");
+        IPerformanceLogger CreateTypedPerformanceLogger(IMeasurementStrategy measurementStrategy, IPerformanceLoggerSink performanceLoggerSink, string name = "");
         bool TryGetPerformanceLogger(string loggerName, out IPerformanceLogger performanceLogger);
         void DestroyAllPerformanceLoggers();
         /// <summary>
