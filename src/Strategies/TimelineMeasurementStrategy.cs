@@ -51,12 +51,10 @@ namespace Component.Benchmark.Strategies
                 throw new MeasurementNotStartedException();
             }
 
-            var measuredValue = _stopwatch.Elapsed.TotalMilliseconds;
-
             return Task.FromResult(new Snapshot
             {
                 SnapshotName = snapshotName,
-                MeasuredValue = measuredValue,
+                MeasuredValue = _stopwatch.Elapsed.TotalMilliseconds,
                 TimeOfOccurrence = DateTime.UtcNow,
                 MeasuredType = MeasurementType.Time
             });
@@ -77,12 +75,10 @@ namespace Component.Benchmark.Strategies
             _stopwatch.Stop();
             _isStarted = false;
 
-            var measuredValue = _stopwatch.Elapsed.TotalMilliseconds;
-
             return Task.FromResult(new Snapshot
             {
                 SnapshotName = snapshotName,
-                MeasuredValue = measuredValue,
+                MeasuredValue = _stopwatch.Elapsed.TotalMilliseconds,
                 TimeOfOccurrence = DateTime.UtcNow,
                 MeasuredType = MeasurementType.Time
             });
