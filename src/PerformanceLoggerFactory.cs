@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Component.Benchmark.Enums;
 using Component.Benchmark.Interfaces;
 
@@ -90,7 +89,7 @@ namespace Component.Benchmark
             IPerformanceLoggerSink sinkImplementation;
             // Compared by full type name; only CustomDimensionLoggerSink receives the logger, all
             // others need a parameterless constructor.
-            if (typeof(TSinkType).GetTypeInfo().FullName == typeof(CustomDimensionLoggerSink).FullName)
+            if (typeof(TSinkType).FullName == typeof(CustomDimensionLoggerSink).FullName)
             {
                 sinkImplementation = (IPerformanceLoggerSink) Activator.CreateInstance(typeof(TSinkType), logger);
             } else
