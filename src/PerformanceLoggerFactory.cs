@@ -54,10 +54,10 @@ namespace Component.Benchmark
             return CreatePerformanceLogger(measurementStrategyImplementationType, sinkImplementationType, name);
         }
 
-        private IPerformanceLogger CreatePerformanceLogger(Type measurementType, Type sinkType, string name)
+        private IPerformanceLogger CreatePerformanceLogger(Type measurementStrategyType, Type sinkType, string name)
         {
             // Strategies need a public parameterless constructor.
-            var instanceMeasureStrategy = (IMeasurementStrategy) Activator.CreateInstance(measurementType);
+            var instanceMeasureStrategy = (IMeasurementStrategy) Activator.CreateInstance(measurementStrategyType);
 
             IPerformanceLoggerSink sinkImplementation;
 
